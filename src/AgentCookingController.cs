@@ -8,6 +8,7 @@ public class AgentCookingController : MonoBehaviour
 {
     private AgentMovement agentMovement;
     private BakeryCookingMenu cookingMenu;
+    private OvenButtonAction ovenButtonAction;
 
     [SerializeField] private GameObject retrieveUIPanel;
     [SerializeField] private GameObject extinguishUIPanel;
@@ -16,6 +17,7 @@ public class AgentCookingController : MonoBehaviour
     {
         agentMovement = GetComponent<AgentMovement>();
         cookingMenu = FindAnyObjectByType<BakeryCookingMenu>();
+        ovenButtonAction = FindAnyObjectByType<OvenButtonAction>();
         if (cookingMenu == null)
         {
             Debug.LogWarning("BakeryCookingMenu not found in scene.");
@@ -43,6 +45,8 @@ public class AgentCookingController : MonoBehaviour
                 // Both panels are hidden first so at most one is visible after the state check.
                 if (retrieveUIPanel) retrieveUIPanel.SetActive(false);
                 if (extinguishUIPanel) extinguishUIPanel.SetActive(false);
+                // The panels' Retrieve and Extinguish buttons act on the cell handed over here.
+                if (ovenButtonAction) ovenButtonAction.SetCurrentCell(cell);
 
                 // When agent interacts with an idle oven:
                 if (state == OvenState.Idle)

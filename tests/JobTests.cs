@@ -175,6 +175,26 @@ public class JobTests
     }
 
     [Fact]
+    public void Job7_RetrieveEmptiesTheAgentsReadyOven()
+    {
+        Play("click 2 0", "wait 1", "rclick 2 0", "press Cookie", "wait 4.5", "rclick 3 0");
+        Assert.False(scene.RetrievePanel.activeSelf);
+        Assert.Contains("Panel: RetrievePanel", Play("rclick 2 0"));
+        Play("press Retrieve");
+        Assert.Equal((OvenState.Idle, "Idle", null), (Cell(2, 0).State, Material(2, 0), Cell(2, 0).currentBakeryItem));
+    }
+
+    [Fact]
+    public void Job8_ExtinguishBreaksTheAgentsBurningOvenAndStopsTheFire()
+    {
+        Play("rclick 0 0", "press Cookie", "wait 13.5");
+        Assert.Contains("Panel: ExtinguishPanel", Play("rclick 0 0"));
+        Play("press Extinguish", "wait 5");
+        Assert.Equal((OvenState.Broken, "Broken"), (Cell(0, 0).State, Material(0, 0)));
+        Assert.Equal(("Idle", "Idle"), (Material(1, 0), Material(0, 1)));
+    }
+
+    [Fact]
     public void Job9_ResetEmptiesAWalkableOvenAndLeavesAnObstacle()
     {
         Play("rclick 0 0", "press Cookie", "wait 5");
