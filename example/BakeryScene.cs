@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -53,6 +54,7 @@ public class BakeryScene
         GameObject cameraObject = new GameObject("Main Camera");
         cameraObject.transform.position = new Vector3(4.5f, 10f, 2f);
         camera = cameraObject.AddComponent<Camera>();
+        camera.pixelWidth = 800;
         camera.pixelHeight = 400;
         camera.orthographicSize = 4f;
 
@@ -66,11 +68,16 @@ public class BakeryScene
         Set(oven, "ovenRenderer", renderer);
         Set(oven, "hoverObject", Child("Hover", ovenPrefab.transform, false));
         Set(oven, "destinationMarker", Child("DestinationMarker", ovenPrefab.transform, false));
+        // One material a state, named after it, in the fields idleMaterial to obstacleMaterial.
         foreach (string state in mapLetters.Keys)
         {
-            Set(oven, state.Substring(0, 1).ToLowerInvariant() + state.Substring(1) + "Material", new Material(state));
+            Material material = new Material(state);
+            Set(oven, state.Substring(0, 1).ToLowerInvariant() + state.Substring(1) + "Material", material);
+            if (state == "Idle")
+            {
+                renderer.material = material;
+            }
         }
-        renderer.material = (Material)typeof(OvenCell).GetField("idleMaterial", Private).GetValue(oven);
 
         BakeryGridManager grid = new GameObject("BakeryGridManager").AddComponent<BakeryGridManager>();
         Set(grid, "ovenCellPrefab", ovenPrefab);
@@ -82,7 +89,9 @@ public class BakeryScene
         AgentCookingController cooking = Agent.AddComponent<AgentCookingController>();
 
         // The UI lies on an overlay canvas in screen pixels: the grid fills x 150 to 650 and
-        // y 75 to 325 of the 800 x 400 screen, and the panels stand to its left and right.
+        // y 75 to 325 of the 800 x 400 screen, and the menu panel stands to its right. Behaviours
+        // update in the order they are added, so the cell selector sees a click before the menu
+        // that it may close frees the agent from Working.
         Transform canvas = new GameObject("Canvas").transform;
         CoordinateText = Text("CoordinateText", canvas);
         Set(canvas.gameObject.AddComponent<CellSelector>(), "coordinateText", CoordinateText);
@@ -112,14 +121,12 @@ public class BakeryScene
         EngineLoop.Step(FrameTime);
     }
 
-    private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-
     /// <summary>
     /// Sets a private serialized field, as the scene file would.
     /// </summary>
     private static void Set(object target, string field, object value)
     {
-        target.GetType().GetField(field, Private).SetValue(target, value);
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     private static GameObject Child(string name, Transform parent, bool active = true, params Type[] components)

@@ -145,9 +145,12 @@ namespace UnityEngine
             List<MonoBehaviour> found = new List<MonoBehaviour>();
             foreach (GameObject obj in GameObject.live)
             {
-                if (obj.activeInHierarchy)
+                foreach (Component component in obj.components)
                 {
-                    found.AddRange(obj.components.FindAll(component => component is MonoBehaviour).ConvertAll(component => (MonoBehaviour)component));
+                    if (component is MonoBehaviour behaviour && obj.activeInHierarchy)
+                    {
+                        found.Add(behaviour);
+                    }
                 }
             }
             return found;

@@ -119,7 +119,7 @@ public class JobTests
         Play("click 4 0", "wait 1");
         Assert.Equal(new Vector3(0f, 0f, 0f), AgentPosition);
         Assert.Equal(AgentMovement.AgentState.Idle, AgentState);
-        // The menu's Working state makes this click no walk; the click also closes the menu.
+        // While the menu holds the agent Working this click walks nowhere; it also closes the menu.
         Play("rclick 0 0", "click 2 0", "wait 1");
         Assert.Equal(new Vector3(0f, 0f, 0f), AgentPosition);
         Assert.False(Marked(2, 0));
