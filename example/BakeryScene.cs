@@ -164,8 +164,13 @@ public class BakeryScene
         {
             if (verb == "reset")
             {
+                OvenCell[,] cells = BakeryGridManager.Instance.grid;
+                if (x < 0 || x >= cells.GetLength(0) || y < 0 || y >= cells.GetLength(1))
+                {
+                    return $"No cell ({x}, {y}) to reset.\n";
+                }
                 // ResetOven has no caller in the scripts; the host calls it, as a reset button would.
-                BakeryGridManager.Instance.grid[x, y].ResetOven();
+                cells[x, y].ResetOven();
             }
             else
             {

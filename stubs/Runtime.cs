@@ -145,9 +145,13 @@ namespace UnityEngine
             List<MonoBehaviour> found = new List<MonoBehaviour>();
             foreach (GameObject obj in GameObject.live)
             {
+                if (!obj.activeInHierarchy)
+                {
+                    continue;
+                }
                 foreach (Component component in obj.components)
                 {
-                    if (component is MonoBehaviour behaviour && obj.activeInHierarchy)
+                    if (component is MonoBehaviour behaviour)
                     {
                         found.Add(behaviour);
                     }
