@@ -93,14 +93,19 @@ public class AgentMovement : MonoBehaviour
         CurrentState = newState;
         if (newState == AgentState.Working)
         {
-            // When the agent is working, clear any movement target.
+            // When the agent is working, clear any movement target and hide its marker.
             path = null;
+            if (destinationCell != null)
+            {
+                destinationCell.HideDestinationMarker();
+                destinationCell = null;
+            }
         }
     }
 
 
     /// <summary>
-    /// Floors the offset by the cell pitch: with cellWidth 1 and spacing 0.5, x = 2.2 gives index
+    /// Rounds the offset by the cell pitch: with cellWidth 1 and spacing 0.5, x = 2.2 gives index
     /// 1. The z axis also uses cellWidth, not cellHeight.
     /// </summary>
     Vector2Int GetGridCoordinateFromWorldPosition(Vector3 worldPos)
@@ -109,8 +114,8 @@ public class AgentMovement : MonoBehaviour
         Vector3 offset = BakeryGridManager.Instance.transform.position;
         float cellWidth = BakeryGridManager.Instance.CellWidth;
         float spacing = BakeryGridManager.Instance.Spacing;
-        int x = Mathf.FloorToInt((worldPos.x - offset.x) / (cellWidth + spacing));
-        int y = Mathf.FloorToInt((worldPos.z - offset.z) / (cellWidth + spacing));
+        int x = Mathf.RoundToInt((worldPos.x - offset.x) / (cellWidth + spacing));
+        int y = Mathf.RoundToInt((worldPos.z - offset.z) / (cellWidth + spacing));
         return new Vector2Int(x, y);
     }
 

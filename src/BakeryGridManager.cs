@@ -100,7 +100,7 @@ public class BakeryGridManager : MonoBehaviour
             {
                 // Calculate local position using the manager's local space.
                 Vector3 localPos = new Vector3((cellWidth + spacing) * x, 0f, (cellHeight + spacing) * y);
-                GameObject cellObj = Instantiate(ovenCellPrefab, localPos, Quaternion.identity, transform);
+                GameObject cellObj = Instantiate(ovenCellPrefab, transform.TransformPoint(localPos), transform.rotation, transform);
 
                 // Scale the cell.
                 cellObj.transform.localScale = new Vector3(cellWidth, 1, cellHeight);
@@ -131,7 +131,7 @@ public class BakeryGridManager : MonoBehaviour
                 Vector3 localPos = new Vector3((cellWidth + spacing) * pos.x, 0f, (cellHeight + spacing) * pos.y);
                 // obstaclePrefabs must be non-empty whenever a position is in range; out-of-range
                 // positions are skipped.
-                Instantiate(obstaclePrefabs[Random.Range(0, obstaclePrefabs.Length)], localPos, Quaternion.identity, transform);
+                Instantiate(obstaclePrefabs[Random.Range(0, obstaclePrefabs.Length)], transform.TransformPoint(localPos), transform.rotation, transform);
                 grid[pos.x, pos.y].SetAsObstacle(true);
             }
         }

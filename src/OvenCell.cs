@@ -92,8 +92,8 @@ public class OvenCell : MonoBehaviour
         {
             State = OvenState.Baking;
             currentBakeryItem = item;
-            // A multiplier above 1 lengthens the bake: Cake at 14 s with speed 1.5 takes 21 s.
-            bakeTimer = item.cookingTime * cookingSpeed; // Adjust cooking time by speed multiplier
+            // A multiplier above 1 shortens the bake: Cake at 14 s with speed 2 takes 7 s.
+            bakeTimer = item.cookingTime / cookingSpeed; // Adjust cooking time by speed multiplier
             outcomeTimer = 0f;
             UpdateVisuals();
         }

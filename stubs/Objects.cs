@@ -276,6 +276,17 @@ namespace UnityEngine
             set => localPosition = parent == null ? value : value - parent.position;
         }
 
+        /// <summary>
+        /// Always the identity, as there is no rotation.
+        /// </summary>
+        public Quaternion rotation => Quaternion.identity;
+
+        /// <summary>
+        /// A point of this transform's space in world space: with no rotation and no scale passed
+        /// on, the point moved by this position.
+        /// </summary>
+        public Vector3 TransformPoint(Vector3 point) => position + point;
+
         public Transform GetChild(int index) => children[index];
 
         public IEnumerator GetEnumerator() => children.GetEnumerator();

@@ -61,7 +61,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
+        public static int RoundToInt(float f) => (int)MathF.Round(f);
 
         public static int Abs(int value) => Math.Abs(value);
 

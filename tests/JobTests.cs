@@ -61,6 +61,12 @@ public class JobTests
                 Assert.Equal(obstacle ? "Obstacle" : "Idle", Material(x, y));
             }
         }
+        // The grid is laid out in the manager's space, so it moves with the manager.
+        BakeryGridManager.Instance.transform.position = new Vector3(2f, 0f, -3f);
+        BakeryGridManager.Instance.GenerateGrid();
+        BakeryGridManager.Instance.PlaceObstacles();
+        Assert.Equal(new Vector3(9f, 0f, 1f), Cell(7, 4).transform.position);
+        Assert.Equal(new Vector3(6f, 0f, -3f), BakeryGridManager.Instance.transform.GetChild(50).position);
     }
 
     [Fact]
@@ -111,6 +117,9 @@ public class JobTests
         Assert.Equal(Cell(8, 0), visited[16]);
         Assert.Equal(AgentMovement.AgentState.Idle, AgentState);
         Assert.False(Marked(8, 0));
+        // Arrived from the left, short of the centre, the agent still counts as on its cell.
+        Play("click 9 0", "wait 1", "click 8 0", "wait 1");
+        Assert.Equal(Cell(8, 0), BakeryGridManager.Instance.GetCellAtWorldPosition(AgentPosition));
     }
 
     [Fact]
@@ -132,11 +141,11 @@ public class JobTests
         Assert.False(scene.MenuPanel.activeSelf);
         Assert.Contains("Menu: Bread, Cake, Croissant, Cookie, Doughnut, Bagel", Play("rclick 0 0"));
         Assert.Equal(AgentMovement.AgentState.Working, AgentState);
-        Cell(0, 0).cookingSpeed = 1.5f;
+        Cell(0, 0).cookingSpeed = 2f;
         Play("press Cake");
         Assert.Equal(OvenState.Baking, Cell(0, 0).State);
         Assert.Equal("Cake", Cell(0, 0).currentBakeryItem.itemName);
-        Assert.InRange(Cell(0, 0).bakeTimer, 20.75f, 21f);
+        Assert.InRange(Cell(0, 0).bakeTimer, 6.75f, 7f);
         Assert.Equal(AgentMovement.AgentState.Idle, AgentState);
         Assert.False(scene.MenuPanel.activeSelf);
     }
