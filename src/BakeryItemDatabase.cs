@@ -9,7 +9,7 @@ public static class BakeryItemDatabase
     public static List<BakeryItem> GetBakeryItems()
     {
         // A fresh list is built on every call, so callers may modify it freely.
-        List<BakeryItem> items = new List<BakeryItem>
+        return new List<BakeryItem>
         {
             new BakeryItem("Bread", 10f, 4f),
             new BakeryItem("Cake", 14f, 6f),
@@ -18,7 +18,5 @@ public static class BakeryItemDatabase
             new BakeryItem("Doughnut", 6f, 2f),
             new BakeryItem("Bagel", 12f, 5f)
         };
-
-        return items;
     }
 }
