@@ -6,10 +6,10 @@ using UnityEngine;
 [System.Serializable]
 public class BakeryItem
 {
+    public string itemName;
     /// <summary>
     /// cookingTime is in seconds and is scaled by the oven's cookingSpeed.
     /// </summary>
-    public string itemName;
     public float cookingTime;
     public float weight;
 

@@ -53,16 +53,16 @@ public class OvenCell : MonoBehaviour
     [SerializeField] private GameObject destinationMarker;
 
 
-    // Timers
     [HideInInspector]
     public int gridX;
     [HideInInspector]
     public int gridY;
+    // Timers
     public float bakeTimer;     // counts down while in Baking
     /// <summary>
     /// Starts at 0 on Ready and keeps counting through Smoking, so both windows share one clock.
     /// </summary>
-    public float outcomeTimer;  // counts down while in Ready or tracks time in Smoking
+    public float outcomeTimer;  // counts up while in Ready and on through Smoking
 
     private float fireTimer = 0f;         // active only when OnFire
     private bool fireSpreadTriggered = false;
