@@ -31,12 +31,12 @@ public class OvenHoverUIController : MonoBehaviour
 
         OvenCell cell = cellSelector.CurrentHoveredCell;
         // Update countdown timer based on the oven's current timer:
-        float remainingTime = cell.GetCurrentTimer();
+        float currentTimer = cell.GetCurrentTimer();
         // A zero timer blanks the text, so Ready shows nothing at the instant it starts. During
         // Ready and Smoking the value counts up rather than down.
-        if (remainingTime > 0f)
+        if (currentTimer > 0f)
         {
-            countdownTimerText.text = remainingTime.ToString("F1") + "s";
+            countdownTimerText.text = currentTimer.ToString("F1") + "s";
         }
         else
         {
