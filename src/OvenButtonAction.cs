@@ -8,7 +8,7 @@ public class OvenButtonAction : MonoBehaviour
 {
     private OvenCell currentCell;
 
-    // Called when an oven cell provides its reference.
+    // Called by AgentCookingController with the oven the agent is using.
     public void SetCurrentCell(OvenCell cell)
     {
         currentCell = cell;
